@@ -18,8 +18,8 @@ namespace SymeTec
         CustomObjectSnapMode _mode;
         CustomObjectSnapMode _emode;
 
-        QuarterOsnapInfo _info = new QuarterOsnapInfo();
-        QuarterGlyph _glyph = new QuarterGlyph();
+        ExtentsOsnapInfo _info = new ExtentsOsnapInfo();
+        ExtentsGlyph _glyph = new ExtentsGlyph();
 
         ExtentsOsnapInfo _einfo = new ExtentsOsnapInfo();
         ExtentsGlyph _eglyph = new ExtentsGlyph();

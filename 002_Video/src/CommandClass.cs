@@ -33,7 +33,7 @@ namespace Video
         public static bool znakWndActive = false;
         public static Form2 znakDlg;
         public static bool comparing = false;
-        public static MediaElement player;
+        public static dynamic player;
         public static Dictionary<double, Point3d> trimblLista = new Dictionary<double, Point3d>();
         #region Globalni projekcioni parametri 
         //spljostenost elipsoida Zemlje
