@@ -26,7 +26,7 @@ namespace AxWMPLib
 
         public AxWindowsMediaPlayer()
         {
-            Ctlcontrols = new Controls(this);
+            Ctlcontrols = new WMPControls(this);
             repaint.Tick += (s, e) => Invalidate();
         }
 
@@ -34,7 +34,7 @@ namespace AxWMPLib
 
         public AxHost.State OcxState { get; set; }
         public bool Ctlenabled { get; set; } = true;
-        public Controls Ctlcontrols { get; }
+        public WMPControls Ctlcontrols { get; }
 
         /// <summary>Opens the file and plays it from the start, as the control does by default.</summary>
         public string URL
@@ -67,12 +67,12 @@ namespace AxWMPLib
         }
 
         /// <summary>The player's transport: the position in seconds, play and pause.</summary>
-        public class Controls
+        public class WMPControls
         {
             readonly AxWindowsMediaPlayer player;
             double position;
             DateTime? playingSince;
-            internal Controls(AxWindowsMediaPlayer player) { this.player = player; }
+            internal WMPControls(AxWindowsMediaPlayer player) { this.player = player; }
 
             public double currentPosition
             {
