@@ -38,18 +38,25 @@ namespace Tests
         /// <summary>Types the lines on the command line of the current drawing; returns what it printed.</summary>
         public static string Type(params string[] lines)
         {
+            Answer(() => { CommandLine.Run(); return 0; }, out string output, lines);
+            return output;
+        }
+
+        /// <summary>Calls prompt with the lines typed as its answers; output is what it printed.</summary>
+        public static T Answer<T>(Func<T> prompt, out string output, params string[] lines)
+        {
             TextReader oldIn = Console.In;
             TextWriter oldOut = Console.Out;
-            StringWriter output = new StringWriter();
+            StringWriter written = new StringWriter();
             Console.SetIn(new StringReader(string.Join("\n", lines) + "\n"));
-            Console.SetOut(output);
-            try { CommandLine.Run(); }
+            Console.SetOut(written);
+            try { return prompt(); }
             finally
             {
                 Console.SetIn(oldIn);
                 Console.SetOut(oldOut);
+                output = written.ToString();
             }
-            return output.ToString();
         }
 
         public static ObjectId Append(Entity entity, params TypedValue[] xdata)
