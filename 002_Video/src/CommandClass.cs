@@ -408,6 +408,10 @@ namespace Video
                                         foreach (ObjectId o in temp)
                                         {
                                             resultObjectIds.Add(o);
+                                            // The sign's row for the dialog: its KAPUSAO xdata as strings, [3] "SIF=<id>".
+                                            List<string> red = ((Entity)tr.GetObject(o, OpenMode.ForRead)).GetXDataForApplication("KAPUSAO").AsArray().Select(x => x.Value.ToString()).ToList();
+                                            znakDlg.datalist.Add(red);
+                                            znakDlg.listView1.Items.Add(red[3].Substring(4));
                                         }
                                     }
                                 }
