@@ -28,6 +28,17 @@ namespace Tests
                 Assert.Equal("00:00:07", player.tajmer.Text);
                 double station = axis.GetDistAtPoint(axis.GetPoint3dAt(2)) + 1000;
                 Assert.Equal(SymeTec.CsUtil.realtostat(station, 0), player.stacionaze.Text);
+
+                string sideLog = TempFile(".log", "$GPRMC,A,100000.00,4449.4580,N,02024.8040,E", "$GPRMC,A,100005.00,4449.5000,N,02024.8400,E", "$GPRMC,A,100009.00,4449.5600,N,02024.9000,E");
+                using (AnswerFileDialogs(TempFile(".mp4"), sideLog))
+                    Controls(player).OfType<Button>().Single(b => b.Text == "Bočni video").PerformClick();
+                Assert.True(VideoPlayer.SIDEVIDEOON);
+                SideVideo side = Application.OpenForms.OfType<SideVideo>().Single();
+                player.axWindowsMediaPlayer1.Ctlcontrols.currentPosition = 3;
+                Pump(400);
+                Assert.Equal(5, side.axWindowsMediaPlayer1.Ctlcontrols.currentPosition, 0);
+                side.Close();
+                Assert.False(VideoPlayer.SIDEVIDEOON);
             }
             finally { player.Close(); }
         }
