@@ -37,7 +37,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public static bool operator !=(ObjectId a, ObjectId b) => !(a == b);
         public override bool Equals(object obj) => obj is ObjectId id && id == this;
         public override int GetHashCode() => Handle.Value.GetHashCode();
-        public override string ToString() => $"({Handle})";
         internal DBObject Open() => Database?.Find(Handle.Value) ?? throw new InvalidOperationException("eNullObjectId");
     }
 
@@ -218,15 +217,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class Circle : Entity
     {
-        public Circle(Point3d center, Vector3d normal, double radius) { Center = center; Radius = radius; }
-        public Point3d Center { get; set; }
-        public double Radius { get; set; }
+        public Circle(Point3d center, Vector3d normal, double radius) { }
     }
 
     public class BlockReference : Entity
     {
-        public BlockReference(Point3d position, ObjectId blockTableRecord) { Position = position; }
-        public Point3d Position { get; set; }
+        public BlockReference(Point3d position, ObjectId blockTableRecord) { }
     }
 
     /// <summary>Model space: the entities in the order they were appended.</summary>

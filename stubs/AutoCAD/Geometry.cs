@@ -10,7 +10,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Point2d(double x, double y) { X = x; Y = y; }
         public double X { get; }
         public double Y { get; }
-        public override string ToString() => $"({X},{Y})";
     }
 
     public struct Vector2d
@@ -76,7 +75,7 @@ namespace Autodesk.AutoCAD.Geometry
     public struct Matrix3d
     {
         private readonly double[] m;
-        public Matrix3d(double[] values) { m = (double[])values.Clone(); }
+        private Matrix3d(double[] values) { m = (double[])values.Clone(); }
         public static Matrix3d Identity => new Matrix3d(new double[] { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 });
         internal Vector3d Apply(double x, double y, double z, double w)
         {
