@@ -24,7 +24,8 @@ namespace Tests
                 CustomOSnapApp.Turn(true);
                 Assert.Equal(new Point3d(10, 4, 0), TypedPoint("9.95,3.97", out string output));
                 Assert.Contains("CIRCLE (10,4,0)", output);
-                Assert.Contains("XLINE (10,4,0) (11,4,0)", output);
+                Assert.Contains("LINE (9.45,4,0) (10.55,4,0)", output);
+                Assert.Contains("LINE (10,3.45,0) (10,4.55,0)", output);
                 Assert.Equal(new Point3d(5, 0, 0), TypedPoint("5.02,-0.03", out _));
                 Assert.Equal(new Point3d(2, 2, 0), TypedPoint("2,2", out output));
                 Assert.DoesNotContain("CIRCLE", output);
@@ -65,6 +66,7 @@ namespace Tests
         {
             Assert.Equal("1714+060.81", CsUtil.realtostat(1714060.81, 2));
             Assert.Equal("12+346", CsUtil.realtostat(12345.6, 0));
+            Assert.Equal("2+000.000", CsUtil.realtostat(1999.9996, 3));
             Assert.Equal(1714060.81, CsUtil.stattoreal("1714+060.81"), 6);
             Assert.Throws<ArgumentOutOfRangeException>(() => CsUtil.stattoreal("1714060.81"));
         }
@@ -158,7 +160,14 @@ namespace Tests
             Assert.Contains("Requires numeric value.", output);
             Assert.Equal(7, Answer(() => ELRILORInput.getint("\nCeo broj:"), out _, "7"));
             Assert.Equal("deonica A1", Answer(() => ELRILORInput.getstring("\nTekst:"), out _, "deonica A1"));
-            Assert.Equal(Math.PI / 2, Answer(() => ELRILORInput.getangle("\nUgao:"), out _, "90"), 12);
+            Assert.Equal(Math.PI / 2, Answer(() => ELRILORInput.getangle("\nUgao:"), out _, "90").Value, 12);
+
+            Assert.Null(Answer(() => ELRILORInput.getint("\nCeo broj:"), out _, "*Cancel*"));
+            Assert.Null(Answer(() => ELRILORInput.getint("\nCeo broj:"), out _, ""));
+            Assert.Null(Answer(() => ELRILORInput.getreal("\nBroj:"), out _, "*Cancel*"));
+            Assert.Null(Answer(() => ELRILORInput.getdist("\nDužina:"), out _, "*Cancel*"));
+            Assert.Null(Answer(() => ELRILORInput.getangle("\nUgao:"), out _, "*Cancel*"));
+            Assert.Null(Answer(() => ELRILORInput.getpoint("\nTačka:", new Point3d(1, 2, 0)), out _, "*Cancel*"));
         }
     }
 }

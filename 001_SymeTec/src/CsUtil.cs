@@ -50,9 +50,11 @@ namespace SymeTec
             // numdec zeros give a format such as {0:000.00} for numdec = 2; the integer part is
             // always padded to three digits.
             str = "{0:000." + str + "}";
-            // Example: 1714060.81 with numdec 2 gives "1714+060.81". The thousands come from Floor
-            // and the rest from %, so a negative station gives a negative remainder after the
-            // plus.
+            // Example: 1714060.81 with numdec 2 gives "1714+060.81". The station is rounded to
+            // numdec first, so 1999.9996 with numdec 3 gives "2+000.000". The thousands come from
+            // Floor and the rest from %, so a negative station gives a negative remainder after
+            // the plus.
+            station = Math.Round(station, numdec, MidpointRounding.AwayFromZero);
             return $"{Math.Floor(station / 1000)}" + "+" + string.Format(str, station % 1000);
         }
         /// <summary>

@@ -26,10 +26,10 @@ namespace SymeTec
             using (Transaction acTrans = db.TransactionManager.StartTransaction())
             {
                 BlockTableRecord btr = (BlockTableRecord)acTrans.GetObject(db.CurrentSpaceId, OpenMode.ForWrite);
-                // EntLast gives the newest entity in the drawing. The object is returned after its
-                // transaction is committed and disposed, so callers should only read it or reopen
-                // it by ObjectId.
-                ent = (Entity)acTrans.GetObject(Autodesk.AutoCAD.Internal.Utils.EntLast(), OpenMode.ForWrite);
+                // EntLast gives the newest entity in the drawing. It is opened for read outside the
+                // transaction, so it stays open after the transaction ends; the caller closes it
+                // with Dispose.
+                ent = (Entity)Autodesk.AutoCAD.Internal.Utils.EntLast().Open(OpenMode.ForRead);
                 acTrans.Commit();
             }
             return ent;

@@ -30,28 +30,29 @@ namespace SymeTec
         /// </summary>
         /// <param name="str">Prompt string, koji se dodaje u komandnu liniju</param>
         /// <returns></returns>
-        public static int getint(string str)
+        public static int? getint(string str)
         {
             Database db = HostApplicationServices.WorkingDatabase;
             Editor ed = Application.DocumentManager.MdiActiveDocument.Editor;
 
             PromptIntegerOptions intOpts = new PromptIntegerOptions(str);
             PromptIntegerResult intRes = ed.GetInteger(intOpts);
-            return intRes.Value;
+            // A cancelled or empty answer gives null.
+            return intRes.Status == PromptStatus.OK ? intRes.Value : default(int?);
         }
         /// <summary>
         /// Metoda koja dostavlja realan broj od korisnika.
         /// </summary>
         /// <param name="str">Prompt string, koji se dodaje u komandnu liniju</param>
         /// <returns></returns>
-        public static double getreal(string str)
+        public static double? getreal(string str)
         {
             Database db = HostApplicationServices.WorkingDatabase;
             Editor ed = Application.DocumentManager.MdiActiveDocument.Editor;
 
             PromptDoubleOptions douOpts = new PromptDoubleOptions(str);
             PromptDoubleResult douRes = ed.GetDouble(douOpts);
-            return douRes.Value;
+            return douRes.Status == PromptStatus.OK ? douRes.Value : default(double?);
         }
         /// <summary>
         /// Metoda koja dostavlja tačku od korisnika.
@@ -74,7 +75,7 @@ namespace SymeTec
         /// <param name="str">Prompt string, koji se dodaje u komandnu liniju</param>
         /// <param name="pt">Bazna tačka za getpoint</param>
         /// <returns></returns>
-        public static Point3d getpoint(string str, Point3d pt)
+        public static Point3d? getpoint(string str, Point3d pt)
         {
             Database db = HostApplicationServices.WorkingDatabase;
             Editor ed = Application.DocumentManager.MdiActiveDocument.Editor;
@@ -85,38 +86,36 @@ namespace SymeTec
                 ptOpts.UseBasePoint = true;
             }
             PromptPointResult ptRes = ed.GetPoint(ptOpts);
-            // The status is not checked; a cancelled pick yields whatever Value holds.
-            return ptRes.Value;
+            return ptRes.Status == PromptStatus.OK ? ptRes.Value : default(Point3d?);
         }
         /// <summary>
         /// Metoda koja dostavlja dužinu od korisnika.
         /// </summary>
         /// <param name="str">Prompt string, koji se dodaje u komandnu liniju</param>
         /// <returns></returns>
-        public static double getdist(string str)
+        public static double? getdist(string str)
         {
             Database db = HostApplicationServices.WorkingDatabase;
             Editor ed = Application.DocumentManager.MdiActiveDocument.Editor;
 
             PromptDistanceOptions disOpts = new PromptDistanceOptions(str);
             PromptDoubleResult disRes = ed.GetDistance(disOpts);
-            // As with getint, getreal and getangle, a cancelled prompt returns the result's Value
-            // and is indistinguishable from real input.
-            return disRes.Value;
+            // As with getint, getreal and getangle, a cancelled prompt gives null.
+            return disRes.Status == PromptStatus.OK ? disRes.Value : default(double?);
         }
         /// <summary>
         /// Metoda koja dostavlja ugao od korisnika.
         /// </summary>
         /// <param name="str">Prompt string, koji se dodaje u komandnu liniju</param>
         /// <returns></returns>
-        public static double getangle(string str)
+        public static double? getangle(string str)
         {
             Database db = HostApplicationServices.WorkingDatabase;
             Editor ed = Application.DocumentManager.MdiActiveDocument.Editor;
 
             PromptAngleOptions angOpts = new PromptAngleOptions(str);
             PromptDoubleResult angRes = ed.GetAngle(angOpts);
-            return angRes.Value;
+            return angRes.Status == PromptStatus.OK ? angRes.Value : default(double?);
         }
 
         /// <summary>

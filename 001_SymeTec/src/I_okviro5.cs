@@ -28,15 +28,15 @@ namespace SymeTec
             // transform vectors and draw the glyph
             Matrix3d mt = vd.Viewport.EyeToWorldTransform;
             // The axes are taken into world space so the crossing lines follow the screen
-            // directions of the current view.
+            // directions of the current view; each line reaches sz to both sides of the marker.
             Vector3d xaxis = Vector3d.XAxis.TransformBy(mt);
             Vector3d yaxis = Vector3d.YAxis.TransformBy(mt);
             Point3d pt = _pt;
             vd.Geometry.Circle(pt,
                             0.75 * sz,
                             Vector3d.ZAxis);
-            vd.Geometry.Xline(pt, pt.Add(xaxis));
-            vd.Geometry.Xline(pt, pt.Add(yaxis));
+            vd.Geometry.WorldLine(pt.Add(xaxis.MultiplyBy(-sz)), pt.Add(xaxis.MultiplyBy(sz)));
+            vd.Geometry.WorldLine(pt.Add(yaxis.MultiplyBy(-sz)), pt.Add(yaxis.MultiplyBy(sz)));
         }
     }
 

@@ -38,6 +38,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public override bool Equals(object obj) => obj is ObjectId id && id == this;
         public override int GetHashCode() => Handle.Value.GetHashCode();
         internal DBObject Open() => Database?.Find(Handle.Value) ?? throw new InvalidOperationException("eNullObjectId");
+        public DBObject Open(OpenMode mode) => Open();
     }
 
     public class ObjectIdCollection : List<ObjectId> { }

@@ -40,9 +40,9 @@ namespace Autodesk.AutoCAD.GraphicsInterface
             return true;
         }
 
-        public bool Xline(Point3d point1, Point3d point2)
+        public bool WorldLine(Point3d startPoint, Point3d endPoint)
         {
-            Console.Out.Write("\nXLINE {0} {1}", point1, point2);
+            Console.Out.Write("\nLINE {0} {1}", startPoint, endPoint);
             return true;
         }
     }
