@@ -73,6 +73,11 @@ namespace Tests
                 Assert.Equal(2, dlg.listView1.Items.Count);
             }
             finally { dlg.Close(); }
+
+            NewDrawing();
+            Form2 none = Compare("A1");
+            Assert.Equal("0 elemenata VSS naddjeno...", none.Text);
+            none.Close();
         }
 
         [Fact]

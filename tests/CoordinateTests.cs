@@ -59,9 +59,10 @@ namespace Tests
         [Fact]
         public void AgrosInvertReturnsWhatKonvertTook()
         {
-            double[] ll = AGROS.Invert(AGROS.Konvert(new double[] { 43.3209, 21.8958, 0 }));
+            double[] ll = AGROS.Invert(AGROS.Konvert(new double[] { 43.3209, 21.8958, 250 }));
             Assert.Equal(43.3209, ll[0], 6);
             Assert.Equal(21.8958, ll[1], 6);
+            Assert.Equal(250, ll[2], 1);
         }
     }
 }

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Internal;
@@ -48,13 +50,21 @@ namespace Tests
         }
 
         [Fact]
-        public void GpxGivesSecondsAndTheLinkedVideo()
+        public void GpxGivesTenthsAndTheLinkedVideo()
         {
-            List<Point3d> points = Load(Gpx("voznja.mp4", Track), out List<double[]> latlong, out List<int> times, out string video);
+            string gpx = Gpx("voznja.mp4", Track);
+            List<Point3d> points = Load(gpx, out List<double[]> latlong, out List<int> times, out string video);
             Assert.Equal("voznja.mp4", video);
-            Assert.Equal(new[] { 36000, 36005, 36009 }, times);
+            Assert.Equal(new[] { 360000, 360050, 360090 }, times);
             Assert.Equal(new[] { 44.8250, 20.4140, 100 }, latlong[1]);
             Assert.Equal(7453625.860, points[0].X, 3);
+
+            string upper = Path.ChangeExtension(gpx, ".GPX");
+            File.Copy(gpx, upper);
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try { Assert.Equal(points, Load(upper, out _, out _, out _)); }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
 
             string noTrack = TempFile(".gpx", "<gpx><wpt lat=\"44\" lon=\"20\"/></gpx>");
             Assert.Throws<ArgumentOutOfRangeException>(() => Load(noTrack, out _, out _, out _));
@@ -75,12 +85,12 @@ namespace Tests
         public void VboTakesTrimblePointsWhereTheTimesMeet()
         {
             string vbo = TempFile(".vbo", "File created", "[header]", "sats time lat long", "[data]",
-                "007 123456.00 2689.458 -1224.804", "007 123457.00 2689.458 -1224.804");
+                "007 123456.00 2689.458 -1224.804", "007 123457.70 2689.458 -1224.804");
             CommandClass.trimblLista.Add(452960, new Point3d(1, 2, 0));
             try
             {
                 List<Point3d> points = Load(vbo, out List<double[]> latlong, out List<int> times, out _);
-                Assert.Equal(new[] { 452960, 452970 }, times);
+                Assert.Equal(new[] { 452960, 452977 }, times);
                 Assert.Equal(new Point3d(1, 2, 0), points[0]);
                 Assert.Equal(20.4134, latlong[1][1], 9);
                 Assert.Equal(7453625.860, points[1].X, 3);
@@ -113,6 +123,12 @@ namespace Tests
             Type("SHOWPATH", pl.Handle.ToString());
             Assert.Equal(3, FormMap.putanja.Count);
             Assert.Equal(new[] { 44.8260, 20.4150, 100 }, FormMap.putanja[2]);
+
+            ObjectId other = Append(Polyline(0, 0, 10, 0), new TypedValue((int)DxfCode.ExtendedDataRegAppName, "KAPUSAO"), new TypedValue((int)DxfCode.ExtendedDataAsciiString, "DEONICA=A1"),
+                new TypedValue((int)DxfCode.ExtendedDataRegAppName, "GPS_track"), new TypedValue((int)DxfCode.ExtendedDataAsciiString, Gpx("b.mp4", Track[0], Track[1], Track[2])));
+            Type("SHOWPATH", other.Handle.ToString());
+            Assert.Single(FormMap.putanja);
+            Assert.DoesNotContain("Exception", Type("SHOWPATH", Append(Polyline(0, 0, 10, 0)).Handle.ToString()));
         }
 
         [Fact]

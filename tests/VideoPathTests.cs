@@ -16,7 +16,8 @@ namespace Tests
         {
             NewDrawing();
             string video = TempFile(".mp4");
-            Polyline axis = GpsTrackTests.LoadGpsDataFile(Gpx("voznja.mp4", GpsTrackTests.Track), video, "1000");
+            string log = TempFile(".log", "$GPRMC,A,100000.00,4449.4580,N,02024.8040,E", "$GPRMC,A,100005.00,4449.5000,N,02024.8400,E", "$GPRMC,A,100009.00,4449.5600,N,02024.9000,E");
+            Polyline axis = GpsTrackTests.LoadGpsDataFile(log, video, "1000");
             Type("VIDEOPATH", axis.Handle.ToString());
             VideoPlayer player = Application.OpenForms.OfType<VideoPlayer>().Single();
             try
@@ -29,8 +30,7 @@ namespace Tests
                 double station = axis.GetDistAtPoint(axis.GetPoint3dAt(2)) + 1000;
                 Assert.Equal(SymeTec.CsUtil.realtostat(station, 0), player.stacionaze.Text);
 
-                string sideLog = TempFile(".log", "$GPRMC,A,100000.00,4449.4580,N,02024.8040,E", "$GPRMC,A,100005.00,4449.5000,N,02024.8400,E", "$GPRMC,A,100009.00,4449.5600,N,02024.9000,E");
-                using (AnswerFileDialogs(TempFile(".mp4"), sideLog))
+                using (AnswerFileDialogs(TempFile(".mp4"), Gpx("bocni.mp4", GpsTrackTests.Track)))
                     Controls(player).OfType<Button>().Single(b => b.Text == "Bočni video").PerformClick();
                 Assert.True(VideoPlayer.SIDEVIDEOON);
                 SideVideo side = Application.OpenForms.OfType<SideVideo>().Single();

@@ -56,7 +56,7 @@ namespace Video
 
         /// <summary>
         /// Input is latitude and longitude in degrees plus height in metres, on GRS80. Output order
-        /// is easting, northing, then the third element of the grid result.
+        /// is easting, northing, then the Bessel ellipsoidal height.
         /// </summary>
         public static double[] Konvert(double[] koordinate) //  lat   lon  h
         {
@@ -87,7 +87,7 @@ namespace Video
             Y = xyz[1];
             Z = xyz[2];
 
-            return new double[] { Y, X, Z }; //  easting,northing,elevation
+            return new double[] { Y, X, h }; //  easting,northing,elevation
         }
         /// <summary>
         /// Geodetic to geocentric on GRS80; angles in radians, height in metres above the
@@ -261,7 +261,7 @@ namespace Video
 
             double N2 = N * Math.Cos(psi);
             double N3 = N * (Math.Cos(psi) * Math.Cos(psi) * Math.Cos(psi)) * (1 - dly * dly + f * f) / 6;
-            double N4 = N * (Math.Cos(psi) * Math.Cos(psi) * Math.Cos(psi) * Math.Cos(psi) * (5 - 18 * dly * dly + dly * dly * dly * dly + 14 * f * f - 58 * (dly * dly) * (f * f)) / 120);
+            double N4 = N * (Math.Cos(psi) * Math.Cos(psi) * Math.Cos(psi) * Math.Cos(psi) * Math.Cos(psi) * (5 - 18 * dly * dly + dly * dly * dly * dly + 14 * f * f - 58 * (dly * dly) * (f * f)) / 120);
 
             double M2 = N * Math.Sin(psi) * Math.Cos(psi) / 2;
             double M3 = N * Math.Sin(psi) * (Math.Cos(psi) * Math.Cos(psi) * Math.Cos(psi)) * (5 - dly * dly + 9 * f * f + 4 * f * f * f * f) / 24;

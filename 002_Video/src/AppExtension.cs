@@ -41,7 +41,8 @@ namespace Video
         public static void ClearTransientGraphics()
         {
 
-            // Each stored drawable is erased from the transient manager and then disposed.
+            // Each stored drawable is erased from the transient manager and then disposed; the
+            // collection is then dropped, since null means nothing is drawn.
             TransientManager TM = TransientManager.CurrentTransientManager;
 
             IntegerCollection intCol = new IntegerCollection();
@@ -52,6 +53,7 @@ namespace Video
                     TM.EraseTransient(((Drawable)Ent), intCol);
                     Ent.Dispose();
                 }
+                _transientgraphics = null;
             }
         }
 
@@ -112,9 +114,9 @@ namespace Video
             SetBrowserFeatureControlKey("FEATURE_AJAX_CONNECTIONEVENTS", appName, 1);
             SetBrowserFeatureControlKey("FEATURE_ENABLE_CLIPCHILDREN_OPTIMIZATION", appName, 1);
             SetBrowserFeatureControlKey("FEATURE_MANAGE_SCRIPT_CIRCULAR_REFS", appName, 1);
-            SetBrowserFeatureControlKey("FEATURE_DOMSTORAGE ", appName, 1);
-            SetBrowserFeatureControlKey("FEATURE_GPU_RENDERING ", appName, 1);
-            SetBrowserFeatureControlKey("FEATURE_IVIEWOBJECTDRAW_DMLT9_WITH_GDI  ", appName, 0);
+            SetBrowserFeatureControlKey("FEATURE_DOMSTORAGE", appName, 1);
+            SetBrowserFeatureControlKey("FEATURE_GPU_RENDERING", appName, 1);
+            SetBrowserFeatureControlKey("FEATURE_IVIEWOBJECTDRAW_DMLT9_WITH_GDI", appName, 0);
             SetBrowserFeatureControlKey("FEATURE_DISABLE_LEGACY_COMPRESSION", appName, 1);
             SetBrowserFeatureControlKey("FEATURE_LOCALMACHINE_LOCKDOWN", appName, 0);
             SetBrowserFeatureControlKey("FEATURE_BLOCK_LMZ_OBJECT", appName, 0);
@@ -130,7 +132,7 @@ namespace Video
             SetBrowserFeatureControlKey("FEATURE_WEBOC_MOVESIZECHILD", appName, 1);
             SetBrowserFeatureControlKey("FEATURE_ADDON_MANAGEMENT", appName, 0);
             SetBrowserFeatureControlKey("FEATURE_WEBSOCKET", appName, 1);
-            SetBrowserFeatureControlKey("FEATURE_WINDOW_RESTRICTIONS ", appName, 0);
+            SetBrowserFeatureControlKey("FEATURE_WINDOW_RESTRICTIONS", appName, 0);
             SetBrowserFeatureControlKey("FEATURE_XMLHTTP", appName, 1);
             SetBrowserFeatureControlKey("FEATURE_NINPUT_LEGACYMODE", appName, 0);
         }
@@ -403,8 +405,9 @@ namespace Video
             RegistryKey myKey = Registry.CurrentUser;
             // OpenSubKey returns null for a missing key, so a missing level ends in a
             // NullReferenceException, caught here, and _path stays empty. InstallFolder must end
-            // with a separator, since the image name is appended to it directly.
-            try { _path = (string)myKey.OpenSubKey("Software").OpenSubKey("ValnoTro").OpenSubKey("KaPuSaO").GetValue("InstallFolder"); }
+            // with a separator, since the image name is appended to it directly. The key is closed
+            // when read.
+            try { using (RegistryKey kapusao = myKey.OpenSubKey(@"Software\ValnoTro\KaPuSaO")) _path = (string)kapusao.GetValue("InstallFolder"); }
             catch (System.SystemException)
             { Autodesk.AutoCAD.ApplicationServices.Core.Application.ShowAlertDialog("Nije nađena putanja instalacije programa!"); }
 

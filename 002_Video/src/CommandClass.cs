@@ -362,7 +362,7 @@ namespace Video
                 AcadApp.ShowModelessDialog(null, znakDlg, false);
 
                 Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-                DocumentLock docLock = doc.LockDocument();
+                using DocumentLock docLock = doc.LockDocument();
 
                 // Selects every block reference that carries KAPUSAO extended data.
                 TypedValue[] tvArray = new[] {
@@ -373,9 +373,8 @@ namespace Video
                 SelectionFilter filter = new SelectionFilter(tvArray);
                 PromptSelectionResult ss = doc.Editor.SelectAll(filter);
 
-                // SelectAll returns a null Value when nothing matches, so this line assumes at
-                // least one KAPUSAO block exists.
-                List<ObjectId> selectedObjectIds = ss.Value.GetObjectIds().ToList();
+                // SelectAll returns a null Value when nothing matches; the list is then empty.
+                List<ObjectId> selectedObjectIds = ss.Value?.GetObjectIds().ToList() ?? new List<ObjectId>();
                 ObjectIdCollection resultObjectIds = new ObjectIdCollection();
                 using (Transaction tr = doc.TransactionManager.StartTransaction())
                 {
@@ -448,9 +447,8 @@ namespace Video
 
             //identify file extension
             string typeExt = "";
-            // The extension match is case sensitive, so "track.GPX" leaves typeExt empty.
-            // LoadGPXData then returns with the lists unchanged.
-            switch (ofNosac.FileName.Split(".".ToCharArray()).Last())
+            // The extension is matched in lower case, so "track.GPX" is read as gpx.
+            switch (ofNosac.FileName.Split(".".ToCharArray()).Last().ToLower())
             {
                 case "gpx":
                     typeExt = "gpx";
@@ -573,7 +571,7 @@ namespace Video
         {
             //identify file extension
             string typeExt = "";
-            switch (fname.Split(".".ToCharArray()).Last())
+            switch (fname.Split(".".ToCharArray()).Last().ToLower())
             {
                 case "gpx":
                     typeExt = "gpx";
@@ -623,14 +621,14 @@ namespace Video
                     {
                         if (att.Name == "lat")
                         {
-                            // double.Parse uses the current culture, so the decimal point in the
-                            // file must match that culture's separator.
-                            lat = double.Parse(att.Value);
+                            // The file's numbers are written with a dot, so they are parsed in the
+                            // invariant culture, whatever the current one.
+                            lat = double.Parse(att.Value, System.Globalization.CultureInfo.InvariantCulture);
                             continue;
                         }
                         else if (att.Name == "lon")
                         {
-                            lon = double.Parse(att.Value);
+                            lon = double.Parse(att.Value, System.Globalization.CultureInfo.InvariantCulture);
                             continue;
                         }
                         else
@@ -645,19 +643,19 @@ namespace Video
                     {
                         if (sublnode.Name == "ele")
                         {
-                            elevation = double.Parse(sublnode.InnerText);
+                            elevation = double.Parse(sublnode.InnerText, System.Globalization.CultureInfo.InvariantCulture);
                             continue;
                         }
                         else if (sublnode.Name == "time")
                         {
                             // The time is taken after "T" as HH:MM:SS. Substring(0, 2) drops
                             // fractions and zone suffixes, so 12:34:56.7Z gives 12*3600+34*60+56 =
-                            // 45296 seconds.
+                            // 45296 seconds, stored as 452960 tenths, as in .log and .vbo files.
                             string hms = sublnode.InnerText.Split("T".ToCharArray())[1];
                             timeseconds = (int.Parse(hms.Split(":".ToCharArray())[0]) * 3600 + int.Parse(hms.Split(":".ToCharArray())[1]) * 60 + int.Parse(hms.Split(":".ToCharArray())[2].Substring(0, 2)));
                             // A time is added only for trkpt elements that have a time child.
                             // Points without one shift the index link between vertices and times.
-                            secondslist.Add(timeseconds);
+                            secondslist.Add(timeseconds * 10);
                             continue;
                         }
                         else
@@ -701,10 +699,10 @@ namespace Video
                     string lattext = gglinija[3];
                     // The latitude is in ddmm.mmmm form. For example, 4451.1234/100 = 44.511234,
                     // and 44 + 0.511234/0.6 gives 44.85206 degrees.
-                    lat = double.Parse(lattext) / 100;
+                    lat = double.Parse(lattext, System.Globalization.CultureInfo.InvariantCulture) / 100;
                     lat = Math.Floor(lat) + (lat - Math.Floor(lat)) / 0.6;
                     string lontext = gglinija[5];
-                    lon = double.Parse(lontext) / 100;
+                    lon = double.Parse(lontext, System.Globalization.CultureInfo.InvariantCulture) / 100;
                     lon = Math.Floor(lon) + (lon - Math.Floor(lon)) / 0.6;
                     //convert to GK meters
                     double[] xy = CommandClass.LatLongToUTM(lat, lon);
@@ -755,7 +753,7 @@ namespace Video
                     foreach (string line in lines0.Skip(1))
                     {
                         string[] ar = line.Split("\t".ToCharArray());
-                        Point3d p = new Point3d(double.Parse(ar[3]), double.Parse(ar[4]), 0);
+                        Point3d p = new Point3d(double.Parse(ar[3], System.Globalization.CultureInfo.InvariantCulture), double.Parse(ar[4], System.Globalization.CultureInfo.InvariantCulture), 0);
                         string timeStr = ar[2];
                         string h = timeStr.Split(" ".ToCharArray())[1].Split(":".ToCharArray())[0];
                         string m = timeStr.Split(" ".ToCharArray())[1].Split(":".ToCharArray())[1];
@@ -802,19 +800,19 @@ namespace Video
                     string timepart = gglinija[1];
                     timepart = timepart.Split(".".ToCharArray())[0];
                     timeseconds = int.Parse(timepart.Substring(0, timepart.Length - 4)) * 3600 + int.Parse(timepart.Substring(timepart.Length - 4, 2)) * 60 + int.Parse(timepart.Substring(timepart.Length - 2, 2));
-                    // The fractional digits of the time field are read as an integer and divided
-                    // by 100 in integer arithmetic before being added to the tenths count.
+                    // The two fractional digits of the time field are hundredths; divided by 10 in
+                    // integer arithmetic they give the tenths added to the count.
                     int time10seconds = int.Parse(gglinija[1].Split(".".ToCharArray())[1]);
                     //time to seconds
-                    secondslist.Add(timeseconds * 10 + time10seconds / 100);//10 * seconds
+                    secondslist.Add(timeseconds * 10 + time10seconds / 10);//10 * seconds
                     //------------------------ lat read
                     string lattext = gglinija[2];
                     // VBO stores coordinates in minutes. Dividing by 60 gives degrees, and the
                     // longitude divisor is negative, so its sign is flipped.
-                    lat = double.Parse(lattext) / 60;
+                    lat = double.Parse(lattext, System.Globalization.CultureInfo.InvariantCulture) / 60;
                     //------------------------ lon read
                     string lontext = gglinija[3];
-                    lon = double.Parse(lontext) / (-60);
+                    lon = double.Parse(lontext, System.Globalization.CultureInfo.InvariantCulture) / (-60);
                     double[] xy = CommandClass.LatLongToUTM(lat, lon);
 
                     latlongLista.Add(new double[] { lat, lon, elevation });
@@ -824,7 +822,7 @@ namespace Video
                     Point3d pnew;
                     // When the Trimble track has a point at the same tenth of a second, that point
                     // replaces the GPS point. Otherwise the projected VBO point is kept.
-                    bool foundit = trimblLista.TryGetValue(timeseconds * 10 + time10seconds / 100, out pnew);
+                    bool foundit = trimblLista.TryGetValue(timeseconds * 10 + time10seconds / 10, out pnew);
                     if (foundit)//is time10second in Trimble list of 10-second points
                     {
                         p = pnew;
@@ -882,10 +880,11 @@ namespace Video
             using (Transaction tr = doc.Database.TransactionManager.StartTransaction())
             {
                 acPolyOsa = (Polyline)tr.GetObject(per.ObjectId, OpenMode.ForRead);
-                // The GPS path is read from xdata index 1. This relies on the first entry of the
-                // polyline's xdata being the GPS_track entry written by LOADGPSDATAFILE or
-                // ASSOCVIDEOFILES.
-                fName = acPolyOsa.XData.AsArray()[1].Value.ToString();
+                // The GPS path is item 1 of the polyline's GPS_track xdata, written by
+                // LOADGPSDATAFILE or ASSOCVIDEOFILES; a polyline without it has no track to show.
+                ResultBuffer gps = acPolyOsa.GetXDataForApplication("GPS_track");
+                if (gps == null) return;
+                fName = gps.AsArray()[1].Value.ToString();
             }
 
             //get GPS у/gр coordinates as double[]
@@ -907,9 +906,6 @@ namespace Video
             List<Point3d> osovina = new List<Point3d>();
             List<double[]> latlongOsovina = new List<double[]>();
             List<int> secondslist = new List<int>();
-            // The track is reread from the last loaded fName, not from the selected polyline's
-            // xdata.
-            LoadGPXData(fName, ref osovina, ref latlongOsovina, ref secondslist);
 
             //Get the point (x,y) on axis
             PromptPointOptions peo = new PromptPointOptions("\nOdaberi tacku za prikaz na filmu!");
@@ -925,8 +921,6 @@ namespace Video
             if (p_per.Status != PromptStatus.OK) return;
 
             int dtime = 0;
-            // Offsets are measured from the first track time. An empty track throws here.
-            int opeltimesecond = secondslist[0];
             string fvideo = String.Empty;
             double osaPocetnaStaciaza = 0;
             Polyline p_acPolyOsa;
@@ -937,6 +931,14 @@ namespace Video
 
                 // Input the Polyline's Geometry data
                 Polyline poly = (Polyline)p_tr.GetObject(p_per.ObjectId, OpenMode.ForRead);
+                // The track is reread from the picked axis' GPS_track xdata; an axis without it
+                // has no video to skip.
+                ResultBuffer gps = poly.GetXDataForApplication("GPS_track");
+                if (gps == null) return;
+                fName = gps.AsArray()[1].Value.ToString();
+                LoadGPXData(fName, ref osovina, ref latlongOsovina, ref secondslist);
+                // Offsets are measured from the first track time. An empty track throws here.
+                int opeltimesecond = secondslist[0];
                 // With extend true, a pick beyond the ends projects onto the extended line.
                 Point3d ppoint = poly.GetClosestPointTo(p, true);
 
@@ -974,14 +976,14 @@ namespace Video
                 elementHost.Dock = DockStyle.None;
 
 
-                // The offset in the list's own unit is passed to FromSeconds.
-                ucp.plejer.Position = TimeSpan.FromSeconds(dtime);
+                // The offset is in tenths of a second, as the track times are.
+                ucp.plejer.Position = TimeSpan.FromSeconds(dtime / 10.0);
             }
             else
             {
                 // When the palette already exists, the shared static player is moved instead. It
                 // must have been assigned before this point.
-                player.Position = TimeSpan.FromSeconds(dtime);
+                player.Position = TimeSpan.FromSeconds(dtime / 10.0);
             }
             _ps.Visible = true;
         }
@@ -995,7 +997,6 @@ namespace Video
             List<Point3d> osovina = new List<Point3d>();
             List<double[]> latlongOsovina = new List<double[]>();
             List<int> secondslist = new List<int>();
-            LoadGPXData(fName, ref osovina, ref latlongOsovina, ref secondslist);
 
             //Skipping too using selection pages from GMap
             doc.Editor.WriteMessage("\nOdaberite lokaciju na mapi");
@@ -1011,7 +1012,6 @@ namespace Video
             if (p_per.Status != PromptStatus.OK) return;
 
             int dtime = 0;
-            int opeltimesecond = secondslist[0];
             string fvideo = String.Empty;
             double osaPocetnaStaciaza = 0;
             Polyline p_acPolyOsa;
@@ -1022,6 +1022,11 @@ namespace Video
 
                 // Input the Polyline's Geometry data
                 Polyline poly = (Polyline)p_tr.GetObject(p_per.ObjectId, OpenMode.ForRead);
+                ResultBuffer gps = poly.GetXDataForApplication("GPS_track");
+                if (gps == null) return;
+                fName = gps.AsArray()[1].Value.ToString();
+                LoadGPXData(fName, ref osovina, ref latlongOsovina, ref secondslist);
+                int opeltimesecond = secondslist[0];
                 // pointOnMap is lifted onto the XY plane before the closest-point search.
                 Point3d ppoint = poly.GetClosestPointTo(new Point3d(new Plane(0, 0, 1, 0), pointOnMap), true);
 
@@ -1051,11 +1056,11 @@ namespace Video
                 ElementHost elementHost = new ElementHost();
                 elementHost.AutoSize = true;
                 elementHost.Dock = DockStyle.None;
-                ucp.plejer.Position = TimeSpan.FromSeconds(dtime);
+                ucp.plejer.Position = TimeSpan.FromSeconds(dtime / 10.0);
             }
             else
             {
-                player.Position = TimeSpan.FromSeconds(dtime);
+                player.Position = TimeSpan.FromSeconds(dtime / 10.0);
             }
             _ps.Visible = true;
         }

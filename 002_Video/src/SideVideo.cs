@@ -73,7 +73,7 @@ namespace Video
             this.koncanica.BackColor = System.Drawing.Color.Red;
             this.koncanica.ForeColor = System.Drawing.Color.Red;
             this.koncanica.Location = new System.Drawing.Point(432, 0);
-            this.koncanica.MaximumSize = new System.Drawing.Size(1, 470);
+            this.koncanica.MaximumSize = new System.Drawing.Size(1, 0);
             this.koncanica.MinimumSize = new System.Drawing.Size(1, 470);
             this.koncanica.Name = "koncanica";
             this.koncanica.Size = new System.Drawing.Size(1, 470);

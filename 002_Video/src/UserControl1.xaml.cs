@@ -37,25 +37,28 @@ namespace Video
         public static bool showOnMap = false;
         public static bool showOnSit = false;
         public static Point3d point;
+        System.Windows.Forms.Timer timer;
 
         public UserControl1(Polyline plosovina)
         {
             InitializeComponent();
             osovina = plosovina;
-            // Items 1 and 2 of the GPS_track XData hold the track file name and the video path;
-            // the axis must carry this XData or the constructor throws.
+            // Items 1, 2 and 3 of the GPS_track XData hold the track file name, the video path and
+            // the start chainage; the axis must carry this XData or the constructor throws.
             name = osovina.GetXDataForApplication("GPS_track").AsArray()[1].Value.ToString();
             string a = osovina.GetXDataForApplication("GPS_track").AsArray()[2].Value.ToString();
             source = new Uri(a);
-            start = Convert.ToDouble(osovina.XData.AsArray()[3].Value);
+            start = Convert.ToDouble(osovina.GetXDataForApplication("GPS_track").AsArray()[3].Value);
             CommandClass.LoadGPXData(name, ref ptlist, ref llLista, ref timeLista);
             plejer.Source = source;
             stacionaze.Text = realtostat(start, 0);
             // The timer is started with no interval set, so it ticks at the WinForms default; it
-            // keeps running as long as its tick handler is attached.
-            System.Windows.Forms.Timer t = new System.Windows.Forms.Timer();
-            t.Tick += new EventHandler(tajmer_Tick);
-            t.Start();
+            // stops while the control is unloaded and starts again when it is loaded.
+            timer = new System.Windows.Forms.Timer();
+            timer.Tick += new EventHandler(tajmer_Tick);
+            timer.Start();
+            Unloaded += (s, e) => timer.Stop();
+            Loaded += (s, e) => timer.Start();
             // Shares this player with the command class so commands can control the same video.
             CommandClass.player = plejer;
 
@@ -64,10 +67,12 @@ namespace Video
 
         /// <summary>
         /// Formats a distance as kilometres+metres. Example: 12345.6 with numdec 0 gives "12+346",
-        /// with numdec 1 gives "12+345.6"; metres are padded to three digits.
+        /// with numdec 1 gives "12+345.6"; metres are padded to three digits. The station is
+        /// rounded to numdec first, so 1999.9996 with numdec 0 gives "2+000".
         /// </summary>
         public static string realtostat(double station, int numdec)
         {
+            station = Math.Round(station, numdec, MidpointRounding.AwayFromZero);
             string frmt = "";
             for (int i = 0; i < numdec; i++)
                 frmt += "0";
@@ -88,8 +93,9 @@ namespace Video
             // Throws when the track loaded no times, since index 0 does not exist.
             int startSeconds = timeLista[0];
             // Takes the first track time whose offset from the track start is not before the video
-            // second; ticks past the last track time find none and leave the display unchanged.
-            var qr = from time in timeLista where (int)sekunde <= time - startSeconds select time;
+            // second; track times are in tenths of a second. Ticks past the last track time find
+            // none and leave the display unchanged.
+            var qr = from time in timeLista where (int)sekunde * 10 <= time - startSeconds select time;
             if (qr.Count() == 0) return;
             int indeks = timeLista.IndexOf(qr.First());
 

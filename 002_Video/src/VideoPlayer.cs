@@ -47,8 +47,9 @@ namespace Video
         }
 
         /// <summary>
-        /// Kao UserControl1.tajmer_Tick: prva tačka traga čije vreme od početka traga nije pre
-        /// sekunde videa daje stacionažu (dužina po osovini do tačke plus početna stacionaža).
+        /// Kao UserControl1.tajmer_Tick: prva tačka traga čije vreme od početka traga (u desetinkama
+        /// sekunde) nije pre sekunde videa daje stacionažu (dužina po osovini do tačke plus početna
+        /// stacionaža).
         /// </summary>
         private void timer1_Tick(object sender, EventArgs e)
         {
@@ -56,7 +57,7 @@ namespace Video
             tajmer.Text = atime.ToString(@"hh\:mm\:ss");
             int sekunde = atime.Hours * 3600 + atime.Minutes * 60 + atime.Seconds;
             int startSeconds = timeLista[0];
-            var qr = from time in timeLista where sekunde <= time - startSeconds select time;
+            var qr = from time in timeLista where sekunde * 10 <= time - startSeconds select time;
             if (qr.Count() == 0) return;
             int novi = timeLista.IndexOf(qr.First());
 
