@@ -931,7 +931,7 @@ namespace Video
 
                 // Input the Polyline's Geometry data
                 Polyline poly = (Polyline)p_tr.GetObject(p_per.ObjectId, OpenMode.ForRead);
-                // The track is reread from the picked axis' GPS_track xdata; an axis without it
+                // The track is read from the picked axis' GPS_track xdata; an axis without it
                 // has no video to skip.
                 ResultBuffer gps = poly.GetXDataForApplication("GPS_track");
                 if (gps == null) return;
