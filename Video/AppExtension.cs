@@ -182,7 +182,7 @@ namespace Video
 
         }
 
-        private void Form1_Load(object sender, EventArgs e)
+        private void FormMap_Load(object sender, EventArgs e)
         {
             // Keeps the control on the generated page, so clicks inside the map cannot navigate it
             // away.
@@ -316,7 +316,7 @@ namespace Video
             //Invoke JavaScript and return string result value or not
             webBrowser1.Document.InvokeScript("AddInfoToAlignment", new object[] { "!!!!!" });
         }
-        private void Form1_FormClosed(object sender, FormClosedEventArgs e)
+        private void FormMap_FormClosed(object sender, FormClosedEventArgs e)
         {
             CommandClass.mapDlgactive = false;
         }
@@ -371,8 +371,8 @@ namespace Video
             this.Name = "FormMap";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "Google Maps view";
-            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.Form1_FormClosed);
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.FormMap_FormClosed);
+            this.Load += new System.EventHandler(this.FormMap_Load);
             this.ResumeLayout(false);
 
         }

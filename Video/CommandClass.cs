@@ -211,7 +211,7 @@ namespace Video
 
         //Test za funkciju LatLongToUTM
         [CommandMethod("LATLONG2UTM")]
-        public static void TestFunc()
+        public static void TestLatLongToUTM()
         {
             PromptDoubleOptions ppr = new PromptDoubleOptions("\nLatitude:");
             PromptDoubleResult pr = Application.DocumentManager.MdiActiveDocument.Editor.GetDouble(ppr);
@@ -228,7 +228,7 @@ namespace Video
 
         //Test za funkciju LatLongToGK
         [CommandMethod("LATLONG2GK")]
-        public static void TestFunc0()
+        public static void TestLatLongToGK()
         {
             PromptDoubleOptions ppr = new PromptDoubleOptions("\nLatitude:");
             PromptDoubleResult pr = Application.DocumentManager.MdiActiveDocument.Editor.GetDouble(ppr);
@@ -243,7 +243,7 @@ namespace Video
 
         //Test za funkciju GKToLatLong
         [CommandMethod("GK2LATLONG")]
-        public static void TestFunc1()
+        public static void TestGKToLatLong()
         {
             PromptDoubleOptions ppr = new PromptDoubleOptions("\nX:");
             PromptDoubleResult pr = Application.DocumentManager.MdiActiveDocument.Editor.GetDouble(ppr);
@@ -257,7 +257,7 @@ namespace Video
 
         //Test za funkciju UTMToLatLong
         [CommandMethod("UTM2LATLONG")]
-        public static void TestFunc2()
+        public static void TestUTMToLatLong()
         {
             PromptDoubleOptions ppr = new PromptDoubleOptions("\nX:");
             PromptDoubleResult pr = Application.DocumentManager.MdiActiveDocument.Editor.GetDouble(ppr);
@@ -312,7 +312,7 @@ namespace Video
         }
 
         [CommandMethod("VIDEOPATH")]
-        public static void ShowVideo1()
+        public static void ShowVideoPlayer()
         {
             Document doc = Application.DocumentManager.MdiActiveDocument;
             string fname = String.Empty;

@@ -143,10 +143,10 @@ namespace Video
             // An empty track gives no nearest point, so nothing is seeked or played.
             int count = qr.ToList().Count();
             if (count == 0) return;
-            var b = qr.ToList()[0];
+            var najbliza = qr.ToList()[0];
             // IndexOf finds the first equal point, which is the right time index only while ptlist
             // and timeLista stay parallel and in the same order.
-            var indeks = ptlist.IndexOf(b);
+            var indeks = ptlist.IndexOf(najbliza);
             var t = timeLista[indeks];
 
             // Times in timeLista are in tenths of a second; both terms use integer division, so
