@@ -23,8 +23,7 @@ namespace SymeTec
         {
             // Both lines are flattened to Z = 0, so the returned point always has Z = 0 whatever
             // the input elevations.
-            var temp = inters2d(p1, p2, pt, pt.Add(p1.GetVectorTo(p2).RotateBy(Math.PI / 2, Vector3d.ZAxis)), false);
-            return temp.Value;
+            return inters2d(p1, p2, pt, pt.Add(p1.GetVectorTo(p2).RotateBy(Math.PI / 2, Vector3d.ZAxis)), false).Value;
         }
 
 

@@ -60,10 +60,10 @@ namespace Video
         /// </summary>
         public static double[] Konvert(double[] koordinate) //  lat   lon  h
         {
-            double latit = Convert.ToDouble(koordinate[0]) * Math.PI / 180;
-            double longit = Convert.ToDouble(koordinate[1]) * Math.PI / 180;
+            double latit = koordinate[0] * Math.PI / 180;
+            double longit = koordinate[1] * Math.PI / 180;
 
-            double[] xyz = BLh2XYZ(latit, longit, Convert.ToDouble(koordinate[2]));
+            double[] xyz = BLh2XYZ(latit, longit, koordinate[2]);
 
             double X = xyz[0];
             double Y = xyz[1];
@@ -173,7 +173,7 @@ namespace Video
         public static double[] XYZ_BLh(double X, double Y, double Z)
         {
             double[] BLh = new double[3];
-            double a, b, p, q, r, u, B, l, h, v, U;
+            double a, b, p, q, r, l, h, v, U;
             a = 6377397.155; //bessel a
             b = 6356078.963; //bessel b
 
@@ -288,15 +288,15 @@ namespace Video
         /// </summary>
         public static double[] Invert(double[] koordinate)//  easting   northing  h
         {
-            double Y = Convert.ToDouble(koordinate[0]);
-            double X = Convert.ToDouble(koordinate[1]);
+            double Y = koordinate[0];
+            double X = koordinate[1];
             // yxDKS_BL takes northing first and returns latitude at index 1 and longitude at index
             // 2; index 0 is unused.
             double[] pr = yxDKS_BL(X, Y);
             double latit = pr[1]; //
             double longit = pr[2];
 
-            pr = BLh2XYZbessel(latit, longit, Convert.ToDouble(koordinate[2]));
+            pr = BLh2XYZbessel(latit, longit, koordinate[2]);
             double x = pr[0];
             double y = pr[1];
             double z = pr[2];
@@ -422,7 +422,7 @@ namespace Video
         public static double[] XYZ_BLhgrs80(double X, double Y, double Z)
         {
             double[] BLh = new double[3];
-            double a, b, p, q, r, u, B, l, h, v, U;
+            double a, b, p, q, r, l, h, v, U;
             a = 6378137; //grsa 80
             b = 6356752.314140347; //grsb 80
 

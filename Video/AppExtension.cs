@@ -50,7 +50,7 @@ namespace Video
             {
                 foreach (DBObject Ent in _transientgraphics)
                 {
-                    TM.EraseTransient(((Drawable)Ent), intCol);
+                    TM.EraseTransient(Ent, intCol);
                     Ent.Dispose();
                 }
                 _transientgraphics = null;
@@ -97,7 +97,7 @@ namespace Video
                 String.Concat(@"Software\Microsoft\Internet Explorer\Main\FeatureControl\", feature),
                 RegistryKeyPermissionCheck.ReadWriteSubTree))
             {
-                key.SetValue(appName, (UInt32)value, RegistryValueKind.DWord);
+                key.SetValue(appName, value, RegistryValueKind.DWord);
             }
         }
         private void SetBrowserFeatureControl()
@@ -329,7 +329,7 @@ namespace Video
         public double[] GetPointFromMaps()
         {
             webBrowser1.ObjectForScripting = this;
-            object result = webBrowser1.Document.InvokeScript("GetCoords");
+            webBrowser1.Document.InvokeScript("GetCoords");
 
             return null;
         }

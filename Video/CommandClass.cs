@@ -93,16 +93,14 @@ namespace Video
         {
             // AGROS takes {lat, lon, height} and returns the projected pair. Height is always
             // passed as 0.
-            double[] result = AGROS.Konvert(new double[] { lat, lon, 0 });
-            return result;
+            return AGROS.Konvert(new double[] { lat, lon, 0 });
         }
 
         //Gauss-Kruger u geografske koordinate
         public static double[] GKToLatLong(double x, double y)
         {
             // The inverse AGROS call also takes a three-element array, with height 0.
-            double[] result = AGROS.Invert(new double[] { x, y, 0 });
-            return result;
+            return AGROS.Invert(new double[] { x, y, 0 });
         }
 
         //pretvara Latitude/Longitude to UTM-WGS84 u metrima
@@ -157,8 +155,6 @@ namespace Video
         //pretvara UTM-WGS 84 u Latitude/Longitude
         public static double[] UTMToLatLong(double E, double N)
         {
-            double lat = 0;
-            double lon = 0;
             //DODATO RADI ISPRAVNOG PRIKAZA KOORDINATA
             E += fixX;
             N += fixY;
@@ -275,8 +271,6 @@ namespace Video
         public static void ShowVideo()
         {
             Document doc = Application.DocumentManager.MdiActiveDocument;
-            string fname = String.Empty;
-            double putRazmakStac = 0.0;
 
             PromptEntityOptions peo = new PromptEntityOptions("\nOdaberite unetu osovinu");
             peo.SetRejectMessage("\nOdabrani entitet mora biti POLILINIJA!\tProbajte ponovo!");
@@ -315,8 +309,6 @@ namespace Video
         public static void ShowVideoPlayer()
         {
             Document doc = Application.DocumentManager.MdiActiveDocument;
-            string fname = String.Empty;
-            double putRazmakStac = 0.0;
 
             PromptEntityOptions peo = new PromptEntityOptions("\nOdaberite unetu osovinu");
             peo.SetRejectMessage("\nOdabrani entitet mora biti POLILINIJA!\tProbajte ponovo!");
@@ -354,7 +346,7 @@ namespace Video
                 {
                     SelectDesignItem formDeonica = new SelectDesignItem("KAPUSAO", false);
                     List<string> listaDeonica = ZnakNosac.ListaDeonica();
-                    DialogResult result = AcadApp.ShowModalDialog(null, formDeonica, false);
+                    AcadApp.ShowModalDialog(null, formDeonica, false);
                     imedeonice = formDeonica.strResult;
                 }
 
@@ -921,8 +913,6 @@ namespace Video
             if (p_per.Status != PromptStatus.OK) return;
 
             int dtime = 0;
-            string fvideo = String.Empty;
-            double osaPocetnaStaciaza = 0;
             Polyline p_acPolyOsa;
 
             using (Transaction p_tr = doc.Database.TransactionManager.StartTransaction())
@@ -1012,8 +1002,6 @@ namespace Video
             if (p_per.Status != PromptStatus.OK) return;
 
             int dtime = 0;
-            string fvideo = String.Empty;
-            double osaPocetnaStaciaza = 0;
             Polyline p_acPolyOsa;
 
             using (Transaction p_tr = doc.Database.TransactionManager.StartTransaction())

@@ -137,7 +137,7 @@ namespace Video
         {
             // Track points are compared in the shifted easting, so a picked point below 7e+6 gets
             // the 7000000 offset added before the distance search.
-            if (Pt.X < (double)7e+6)
+            if (Pt.X < 7e+6)
                 Pt = new Point3d(Pt.X + 7000000, Pt.Y, 0);
             var qr = from pt in ptlist orderby Pt.DistanceTo(pt) select pt;
             // An empty track gives no nearest point, so nothing is seeked or played.
@@ -163,14 +163,10 @@ namespace Video
 
         private void axWindowsMediaPlayer1_Resize(object sender, EventArgs e)
         {
-            var a = axWindowsMediaPlayer1.Size.Height;
-            var b = axWindowsMediaPlayer1.Size.Width;
             // The red one-pixel line is kept at half the player width and at full player height,
             // so it marks the centre of the picture after every resize.
-            int c = Convert.ToInt32(b / 2.0);
-            
-            koncanica.Location = new Point(c, 0);
-            koncanica.Height = a;
+            koncanica.Location = new Point(Convert.ToInt32(axWindowsMediaPlayer1.Size.Width / 2.0), 0);
+            koncanica.Height = axWindowsMediaPlayer1.Size.Height;
         }
     }
 }

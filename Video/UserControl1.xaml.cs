@@ -46,8 +46,7 @@ namespace Video
             // Items 1, 2 and 3 of the GPS_track XData hold the track file name, the video path and
             // the start chainage; the axis must carry this XData or the constructor throws.
             name = osovina.GetXDataForApplication("GPS_track").AsArray()[1].Value.ToString();
-            string a = osovina.GetXDataForApplication("GPS_track").AsArray()[2].Value.ToString();
-            source = new Uri(a);
+            source = new Uri(osovina.GetXDataForApplication("GPS_track").AsArray()[2].Value.ToString());
             start = Convert.ToDouble(osovina.GetXDataForApplication("GPS_track").AsArray()[3].Value);
             CommandClass.LoadGPXData(name, ref ptlist, ref llLista, ref timeLista);
             plejer.Source = source;
@@ -95,7 +94,7 @@ namespace Video
             // Takes the first track time whose offset from the track start is not before the video
             // second; track times are in tenths of a second. Ticks past the last track time find
             // none and leave the display unchanged.
-            var qr = from time in timeLista where (int)sekunde * 10 <= time - startSeconds select time;
+            var qr = from time in timeLista where sekunde * 10 <= time - startSeconds select time;
             if (qr.Count() == 0) return;
             int indeks = timeLista.IndexOf(qr.First());
 
@@ -178,26 +177,23 @@ namespace Video
 
         private void tajmer_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            TextBlock tajmer = sender as TextBlock;
             // Asks for a start second in the editor and returns focus to the drawing; a cancelled
             // prompt leaves the position unchanged.
             var resultValue = AcAp.DocumentManager.MdiActiveDocument.Editor.GetDouble("\nOd sekunde:");
             Autodesk.AutoCAD.Internal.Utils.SetFocusToDwgView();
             if (resultValue.Status != PromptStatus.OK) return;
-            MediaElement plr = plejer;
-            plr.Position = TimeSpan.FromSeconds(resultValue.Value);
+            plejer.Position = TimeSpan.FromSeconds(resultValue.Value);
         }
 
         private void buttonPlay_Click(object sender, RoutedEventArgs e)
         {
-            MediaElement plr = plejer;
             if (!pause)
             {
-                plr.Pause();
+                plejer.Pause();
             }
             else
             {
-                plr.Play();
+                plejer.Play();
             }
             pause = !pause;
         }
