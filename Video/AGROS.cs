@@ -235,8 +235,6 @@ namespace Video
             e_2ks = Math.Sqrt((a * a - b * b) / (b * b)); //drugi ekscentricitet elipsoida
             e2 = e_2ks;
 
-            double e1 = Math.Exp(1);
-
             // Coefficients of the meridian arc series; do1 is the arc length from the equator to
             // latitude psi.
             p = 1 + 3.0 / 4 * e * e + 45.0 / 64 * e * e * e * e + 175.0 / 256 * e * e * e * e * e * e + 11025.0 / 16384 * e * e * e * e * e * e * e * e +
@@ -333,7 +331,6 @@ namespace Video
             double e = Math.Sqrt((a * a - b * b) / (a * a));
             double e_2ks = Math.Sqrt((a * a - b * b) / (b * b));
             double e2 = e_2ks;
-            double e1 = Math.Exp(1);
 
             double p = 1 + 3.0 / 4 * e * e + 45.0 / 64 * e * e * e * e + 175.0 / 256 * e * e * e * e * e * e + 11025.0 / 16384 * e * e * e * e * e * e * e * e +
             43659.0 / 65536 * e * e * e * e * e * e * e * e * e * e;
